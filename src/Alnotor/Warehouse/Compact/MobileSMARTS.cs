@@ -1048,7 +1048,8 @@ namespace Alnotor.Warehouse.Compact
                     BarControl.ShowTaskBar();
                 }
                 catch { }
-                MainApp.Configuration.SaveDocument();
+                if (MainApp.Configuration != null)
+                    MainApp.Configuration.SaveDocument();
 
                 DisposeAll();
             }
