@@ -21,13 +21,32 @@ namespace WHClient.Tests
         public static readonly string Settings = File.ReadAllText(Path.Combine(Folder, "WHClient.exe.config"));
         public const string OneUser = "<Environment><Group><DocumentType Name='Приход'/><User Id='1' Name='Кладовщик' Password=''><Warehouse Name='Основной'/></User></Group></Environment>";
 
-        private readonly Thread thread;
+        public const string Users = "<Environment><Group><DocumentType Name='Приход'/>" +
+            "<User Id='1' Name='Первый' Password='5ebe2294ecd0e0f08eab7690d2a6ee69'><Warehouse Name='Склад 1'/><Warehouse Name='Склад 2'/></User>" +
+            "<User Id='2' Name='Второй' Password='5ebe2294ecd0e0f08eab7690d2a6ee69'/>" +
+            "<User Id='3' Name='Третий' Password='dcdd1274f35ac5a8573e07b0582ad92c'><Warehouse Name='Склад 3'/></User></Group></Environment>";
 
+        private readonly Thread thread;
+        private Exception error;
+
+        /// <summary>
+        /// Starts the program with this Environment.xml (none where null) and command line.
+        /// </summary>
         public App(string environment, params string[] args)
         {
-            Reset();
-            Write("Environment.xml", environment);
-            thread = new Thread(() => typeof(Start).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args }));
+            if (environment != null)
+                Write("Environment.xml", environment);
+            thread = new Thread(() =>
+            {
+                try
+                {
+                    typeof(Start).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { args });
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
             thread.Start();
         }
 
@@ -39,8 +58,13 @@ namespace WHClient.Tests
             typeof(FormStack).GetField("Closed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             FormStack.Session.Clear();
             MainApp.Debugger = null;
+            typeof(PalletsBook).GetField("pallets", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Write("WHClient.exe.config", Settings);
-            File.Delete(Path.Combine(Folder, "errors.log"));
+            foreach (string name in new[] { "errors.log", "Environment.xml", "Pallets.xml" })
+                File.Delete(Path.Combine(Folder, name));
+            foreach (string name in new[] { "Documents", "Help", "Update" })
+                if (Directory.Exists(Path.Combine(Folder, name)))
+                    Directory.Delete(Path.Combine(Folder, name), true);
         }
 
         public static void Write(string name, string text)
@@ -66,7 +90,7 @@ namespace WHClient.Tests
                         return (T)form;
                 Thread.Sleep(50);
             }
-            throw new TimeoutException(typeof(T).Name + ": " + text);
+            throw new TimeoutException(typeof(T).Name + ": " + text + ", open: " + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Visible + " " + string.Join(",", Controls(f).Select(c => c.Text)))));
         }
 
         private static bool Shows(Form form, string text)
@@ -77,12 +101,20 @@ namespace WHClient.Tests
         }
 
         /// <summary>
-        /// Presses the button of that text on the form that shows it.
+        /// Presses the button of that text on the form that shows the other text (or the button).
         /// </summary>
-        public static void Click(string text)
+        public static void Click(string button, string shown = null)
         {
-            Form form = WaitFor<Form>(text);
-            form.Invoke(new MethodInvoker(() => Controls(form).OfType<Button>().First(b => b.Text == text).PerformClick()));
+            Form form = WaitFor<Form>(shown ?? button);
+            form.BeginInvoke(new MethodInvoker(() => Controls(form).OfType<Button>().First(b => b.Text == button).PerformClick()));
+        }
+
+        /// <summary>
+        /// A key pressed on the form.
+        /// </summary>
+        public static void Key(Form form, Keys key)
+        {
+            form.BeginInvoke(new MethodInvoker(() => form.GetType().GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new KeyEventArgs(key) })));
         }
 
         /// <summary>
@@ -109,11 +141,23 @@ namespace WHClient.Tests
         }
 
         /// <summary>
+        /// Ends the main window's loop, where no screen is left to end the program.
+        /// </summary>
+        public static void Stop()
+        {
+            for (int i = 0; i < 100 && Application.OpenForms.OfType<Form>().Any(f => !(f is BaseForm || f is Splash)); i++)
+                Thread.Sleep(50);
+            Form main = Application.OpenForms.OfType<BaseForm>().First();
+            main.BeginInvoke(new MethodInvoker(Application.ExitThread));
+        }
+
+        /// <summary>
         /// Waits until Start.Main has returned.
         /// </summary>
         public void WaitExit()
         {
             Assert.True(thread.Join(10000), "the program did not end");
+            Assert.Null(error);
         }
     }
 }

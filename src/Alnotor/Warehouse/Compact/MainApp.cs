@@ -93,6 +93,7 @@ namespace Alnotor.Warehouse.Compact
             }
             catch (Exception ex)
             {
+                Configuration = null;
                 Log.Write("StartupInitialize", ex);
                 FormStack.Session["startupError"] = string.Format(LR.Get("Ошибка в файле настроек {0}: {1}"), fileName, ex.Message);
                 return false;
