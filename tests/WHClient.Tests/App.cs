@@ -141,14 +141,17 @@ namespace WHClient.Tests
         }
 
         /// <summary>
-        /// Ends the main window's loop, where no screen is left to end the program.
+        /// Closes the main window, where no screen is left to end the program.
         /// </summary>
-        public static void Stop()
+        public void Stop()
         {
             for (int i = 0; i < 100 && Application.OpenForms.OfType<Form>().Any(f => !(f is BaseForm || f is Splash)); i++)
                 Thread.Sleep(50);
             Form main = Application.OpenForms.OfType<BaseForm>().First();
-            main.BeginInvoke(new MethodInvoker(Application.ExitThread));
+            main.BeginInvoke(new MethodInvoker(main.Close));
+            if (!thread.Join(3000))
+                thread.Abort(); // Mono sometimes keeps the loop of a hidden main form after a message box
+            Assert.True(thread.Join(3000));
         }
 
         /// <summary>

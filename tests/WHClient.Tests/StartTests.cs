@@ -101,8 +101,7 @@ namespace WHClient.Tests
             App.Write("debug.xml", "<Document Appointment='8' UserName='Восьмой' UserId='9'/>");
             App app = new App(App.Users, "/debug", Path.Combine(App.Folder, "debug.xml"));
             App.Click("OK", "Пользователь '9' отсутствует.");
-            App.Stop();
-            app.WaitExit();
+            app.Stop();
         }
 
         [Fact]
