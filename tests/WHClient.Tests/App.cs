@@ -85,12 +85,19 @@ namespace WHClient.Tests
         {
             for (int i = 0; i < 200; i++)
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                    if (form is T && form.Visible && (bool)form.Invoke(new Func<bool>(() => Shows(form, text))))
-                        return (T)form;
+                try
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        if (form is T && form.Visible && (bool)form.Invoke(new Func<bool>(() => Shows(form, text))))
+                            return (T)form;
+                }
+                catch (InvalidOperationException)
+                {
+                    // a form opened or closed meanwhile
+                }
                 Thread.Sleep(50);
             }
-            throw new TimeoutException(typeof(T).Name + ": " + text + ", open: " + string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " " + f.Visible + " " + string.Join(",", Controls(f).Select(c => c.Text)))));
+            throw new TimeoutException(typeof(T).Name + ": " + text);
         }
 
         private static bool Shows(Form form, string text)
@@ -145,7 +152,7 @@ namespace WHClient.Tests
         /// </summary>
         public void Stop()
         {
-            for (int i = 0; i < 100 && Application.OpenForms.OfType<Form>().Any(f => !(f is BaseForm || f is Splash)); i++)
+            for (int i = 0; i < 100 && Application.OpenForms.Count > 2; i++)
                 Thread.Sleep(50);
             Form main = Application.OpenForms.OfType<BaseForm>().First();
             main.BeginInvoke(new MethodInvoker(main.Close));

@@ -57,17 +57,25 @@ namespace WHClient.Tests
             app.WaitExit();
         }
 
+        /// <summary>
+        /// Runs the handlers; goOn ends the start handler's interactive action.
+        /// </summary>
+        private static void RunHandlers(Action<Form> goOn)
+        {
+            App app = new App(Handlers);
+            goOn(App.WaitFor<ActionForm>("Добро пожаловать!"));
+            App.Click("Выход", "Основной");
+            App.Click("OK", "До свидания!");
+            app.WaitExit();
+        }
+
         [Fact]
         public void HandlersRunAtStartLoginAndExit()
         {
             App.Reset();
-            App app = new App(Handlers);
-            App.Click("OK", "Добро пожаловать!");
+            RunHandlers(action => App.Click("OK", "Добро пожаловать!"));
             Assert.Contains("Проверка данных", App.ErrorsLog);
-            App.Click("Выход", "Основной");
             Assert.Contains("Вход выполнен", App.ErrorsLog);
-            App.Click("OK", "До свидания!");
-            app.WaitExit();
         }
 
         [Fact]
@@ -75,14 +83,13 @@ namespace WHClient.Tests
         {
             App.Reset();
             App.Write("WHClient.exe.config", App.Settings.Replace("key=\"sipKey\" value=\"\"", "key=\"sipKey\" value=\"F5\""));
-            App app = new App(Handlers);
-            Form action = App.WaitFor<ActionForm>("Добро пожаловать!");
-            App.Key(App.WaitFor<BaseForm>(""), Keys.F5);
-            App.Key(action, Keys.Escape);
-            App.Click("Выход", "Основной");
-            Assert.True(BarControl.SIPShow);
-            App.Click("OK", "До свидания!");
-            app.WaitExit();
+            RunHandlers(action =>
+            {
+                App.Key(App.WaitFor<BaseForm>(""), Keys.F5);
+                App.Key(action, Keys.Escape);
+                App.WaitFor<MainForm>("Основной");
+                Assert.True(BarControl.SIPShow);
+            });
             Assert.False(BarControl.SIPShow);
         }
 
@@ -90,14 +97,9 @@ namespace WHClient.Tests
         public void UnhandledErrorIsLoggedAndStopsTheHandler()
         {
             App.Reset();
-            App app = new App(Handlers);
-            App.WaitFor<ActionForm>("Добро пожаловать!");
-            typeof(Start).GetMethod("CurrentDomain_UnhandledException", BindingFlags.NonPublic | BindingFlags.Static)
-                .Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(new TimeoutException(), false) });
-            App.Click("Выход", "Основной");
+            RunHandlers(action => typeof(Start).GetMethod("CurrentDomain_UnhandledException", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { null, new UnhandledExceptionEventArgs(new TimeoutException(), false) }));
             Assert.Contains("Необработанная ошибка (System.TimeoutException)", App.ErrorsLog);
-            App.Click("OK", "До свидания!");
-            app.WaitExit();
         }
 
         [Fact]
