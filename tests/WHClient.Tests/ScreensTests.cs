@@ -103,6 +103,19 @@ namespace WHClient.Tests
         }
 
         [Fact]
+        public void KioskHidesTheShellAndExitShowsItAgain()
+        {
+            App.Reset();
+            App.Write("WHClient.exe.config", App.Settings.Replace("key=\"kiosk\" value=\"false\"", "key=\"kiosk\" value=\"true\""));
+            App app = new App(App.OneUser);
+            App.WaitFor<MainForm>("Основной");
+            Assert.False(Shell.TaskBarShown || Shell.StartButtonShown || Shell.SipButtonShown);
+            App.Click("Выход");
+            app.WaitExit();
+            Assert.True(Shell.TaskBarShown && Shell.StartButtonShown && Shell.SipButtonShown);
+        }
+
+        [Fact]
         public void ExitQuestionKeepsAutorunAndStopsAsking()
         {
             App.Reset();
