@@ -84,12 +84,17 @@ namespace WHClient.Tests
             Assert.False(MainApp.CheckUpdate());
         }
 
+        private static App StartDebug(string document)
+        {
+            App.Reset();
+            App.Write("debug.xml", document);
+            return new App(App.Users, "/debug", Path.Combine(App.Folder, "debug.xml"));
+        }
+
         [Fact]
         public void DebugDocumentLogsInItsUser()
         {
-            App.Reset();
-            App.Write("debug.xml", "<Document Appointment='3'/>");
-            App app = new App(App.Users, "/debug", Path.Combine(App.Folder, "debug.xml"));
+            App app = StartDebug("<Document Appointment='3'/>");
             App.Click("Выход", "Склад 3");
             app.WaitExit();
         }
@@ -97,9 +102,7 @@ namespace WHClient.Tests
         [Fact]
         public void DebugDocumentWithUnknownUserShowsTheError()
         {
-            App.Reset();
-            App.Write("debug.xml", "<Document Appointment='8' UserName='Восьмой' UserId='9'/>");
-            App app = new App(App.Users, "/debug", Path.Combine(App.Folder, "debug.xml"));
+            App app = StartDebug("<Document Appointment='8' UserName='Восьмой' UserId='9'/>");
             App.Click("OK", "Пользователь '9' отсутствует.");
             app.Stop();
         }
