@@ -74,6 +74,7 @@ namespace Alnotor.Warehouse.Compact
             
             Thread splashThread = new Thread(new ThreadStart(ShowSplashScreen));
             splashThread.Start();
+            splashShown.WaitOne();
             
             FormStack.OwnerForm = this;
             FormStack.Closed += new EventHandler(FormStack_Closed);
@@ -752,10 +753,12 @@ namespace Alnotor.Warehouse.Compact
         #region Splash Screen Workaround
 
         Splash splash;
+        ManualResetEvent splashShown = new ManualResetEvent(false);
 
         public void ShowSplashScreen()
         {
             splash = new Splash();
+            splash.Load += delegate { splashShown.Set(); };
             Application.Run(splash);
         }
 
