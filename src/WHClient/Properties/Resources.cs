@@ -6,16 +6,13 @@ namespace WHClient.Properties
 
     internal class Resources
     {
-        // Fields
         private static ResourceManager _resMgr;
         private static CultureInfo _resCulture;
 
-        // Methods
         internal Resources()
         {
         }
 
-        // Properties
         [EditorBrowsable(EditorBrowsableState.Advanced)]
         public static CultureInfo Culture
         {
