@@ -465,10 +465,10 @@ namespace Alnotor.Warehouse.Compact
             }
             
             if (string.Compare(MainApp.Configuration.AppSettings["loginMode"], "combined", true) == 0 &&
-                ((System.Web.Services.Protocols.WebClientProtocol)MainApp.DataStorage).Credentials is NetworkCredential)
+                MainApp.DataStorage.Credentials is NetworkCredential)
             {
-                string login = ((((System.Web.Services.Protocols.WebClientProtocol)MainApp.DataStorage).Credentials as NetworkCredential).UserName);
-                string pass = ((((System.Web.Services.Protocols.WebClientProtocol)MainApp.DataStorage).Credentials as NetworkCredential).Password);
+                string login = (MainApp.DataStorage.Credentials as NetworkCredential).UserName;
+                string pass = (MainApp.DataStorage.Credentials as NetworkCredential).Password;
                 string hashedPass = Alnotor.Warehouse.MD5.Digest(pass).ToString();
 
                 UserCollection guests = Alnotor.Warehouse.Environment.Users.FindByPassword(hashedPass);
@@ -870,7 +870,7 @@ namespace Alnotor.Warehouse.Compact
             // 
             // logoBox
             // 
-            this.logoBox.Anchor = ((System.Windows.Forms.AnchorStyles)((((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right)));
+            this.logoBox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.logoBox.Location = new System.Drawing.Point(3, 3);
             this.logoBox.Name = "logoBox";
             this.logoBox.Size = new System.Drawing.Size(634, 433);
@@ -878,7 +878,7 @@ namespace Alnotor.Warehouse.Compact
             // 
             // versionlabel
             // 
-            this.versionlabel.Anchor = ((AnchorStyles)((AnchorStyles.Bottom | AnchorStyles.Left)));
+            this.versionlabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
             this.versionlabel.Font = new System.Drawing.Font("Tahoma", 7.5F, FontStyle.Bold);
             this.versionlabel.Location = new System.Drawing.Point(3, 459);
             this.versionlabel.Name = "versionlabel";
@@ -887,8 +887,7 @@ namespace Alnotor.Warehouse.Compact
             // 
             // label4
             // 
-            this.label4.Anchor = ((AnchorStyles)(((AnchorStyles.Bottom | AnchorStyles.Left)
-                        | AnchorStyles.Right)));
+            this.label4.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.label4.Font = new System.Drawing.Font("Tahoma", 7.5F, FontStyle.Bold);
             this.label4.Location = new System.Drawing.Point(73, 459);
             this.label4.Name = "label4";
@@ -898,8 +897,7 @@ namespace Alnotor.Warehouse.Compact
             // 
             // label3
             // 
-            this.label3.Anchor = ((AnchorStyles)(((AnchorStyles.Bottom | AnchorStyles.Left)
-                        | AnchorStyles.Right)));
+            this.label3.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
             this.label3.Font = new System.Drawing.Font("Tahoma", 9F, FontStyle.Bold);
             this.label3.ForeColor = System.Drawing.Color.DarkRed;
             this.label3.Location = new System.Drawing.Point(3, 439);
