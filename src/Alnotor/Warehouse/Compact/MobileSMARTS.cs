@@ -806,16 +806,16 @@ namespace Alnotor.Warehouse.Compact
             }
         }
 
-        private Control FindFC(Control.ControlCollection cols)
+        private Control FindFC(Control.ControlCollection controls)
         {
             Control c;
-            foreach (Control col in cols)
+            foreach (Control control in controls)
             {
-                if (col.Focused)
-                    return col;
+                if (control.Focused)
+                    return control;
                 else
                 {
-                    c = FindFC(col.Controls);
+                    c = FindFC(control.Controls);
                     if (c != null)
                         return c;
                 }
@@ -1005,12 +1005,12 @@ namespace Alnotor.Warehouse.Compact
             Alnotor.Threading.MutexEx me = new Alnotor.Threading.MutexEx(false, "MobileSMARTS", out exclusive);
             if (!exclusive)
                 return;
-            string exeName = string.Empty;
+            string exeDirectory = string.Empty;
             
             // Определяем директорию, откуда запущен исполняемый файл
-            exeName = Alnotor.Common.GetCurrentDirectory();
+            exeDirectory = Alnotor.Common.GetCurrentDirectory();
 
-            LR.Initialize(System.IO.Path.Combine(exeName, "lang.txt"));
+            LR.Initialize(System.IO.Path.Combine(exeDirectory, "lang.txt"));
             Arguments = args;
 
             Version ver = System.Environment.Version;
